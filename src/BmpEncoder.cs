@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Drawing;
+using System.Runtime.InteropServices;
+namespace ThridLibray
+{
+    internal class BmpEncoder
+    {
+        [DllImport("CLIDelegate.dll")]
+        static extern void BmpEncode(IntPtr pBmpBuf, out UInt32 nBmp, IntPtr pYUVBuf, Int32 nWidth, Int32 nHeight, ImageType imageType);
+
+        /// <summary>
+        /// Maps the color flag to the encoder's output type; the mapping is kept exactly as
+        /// written.
+        /// </summary>
+        static private ImageType getFromat(bool color)
+        {
+            if (color)
+            {
+                return ImageType.IT_BMP_8_GAY;
+            }
+            else
+            {
+                return ImageType.IT_BMP_32;
+            }
+        }
+
+        /// <summary>  
+        /// 从yuv生成bitmap  
+        /// </summary>  
+        static public bool ToBitmap(IntPtr pSrc, int width, int height, bool color, out Bitmap  bitmap)
+        {
+           
+            bitmap = null;
+            try
+            {
+                uint nLenth = 0;
+                // First call passes a null output buffer so the encoder only reports the required
+                // byte count in nLenth.
+                BmpEncode(IntPtr.Zero, out nLenth, pSrc, width, height, getFromat(color));
+                IntPtr ptr;
+                ptr = Marshal.AllocHGlobal((int)nLenth);
+                // Second call fills the buffer sized by the first call; width, height and format
+                // must match between the two calls.
+                BmpEncode(ptr, out nLenth, pSrc, width, height, getFromat(color));
+                byte[] bytes = new byte[nLenth];
+                Marshal.Copy(ptr, bytes, 0, (int)nLenth);
+                Marshal.FreeHGlobal(ptr);
+                using (MemoryStream ms = new MemoryStream(bytes))
+                {
+                    // The bitmap is copied from the stream image so it stays usable after the
+                    // MemoryStream is disposed.
+                    bitmap = new Bitmap(System.Drawing.Image.FromStream(ms)); 
+                }
+            }
+
+            catch (Exception e)
+            {
+                // Catcher.Show rethrows, so a failure surfaces as an exception rather than a false
+                // result.
+                Catcher.Show(e);  
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Pins nothing: copies the managed array into unmanaged memory so the pointer overload can
+        /// read it.
+        /// </summary>
+        static public bool ToBitmap(byte[] pSrc, int width, int height, bool color, out Bitmap bitmap)
+        {
+            bitmap = null;
+            bool bSuccess =false;
+            try
+            {
+                int nLen = pSrc.Length;
+                IntPtr ptr;
+                ptr = Marshal.AllocHGlobal(nLen);
+                Marshal.Copy(pSrc, 0, ptr, nLen);
+                bSuccess = BmpEncoder.ToBitmap(ptr, width, height, color, out bitmap);
+                Marshal.FreeHGlobal(ptr);    
+            }
+            catch (Exception e)
+            {
+                Catcher.Show(e);  
+            }
+            return bSuccess;
+        }
+
+
+    }
+}

@@ -1,0 +1,191 @@
+using System;
+using System.Text;
+using System.Runtime.InteropServices;
+
+using Dahua.LConv;
+
+namespace ThridLibray
+{
+    /// <summary>
+    /// Wraps an ImageConvert instance that turns raw camera frames into planar YUV 4:2:0; call
+    /// Dispose to release it.
+    /// </summary>
+    internal class StreamConvert
+    {
+        private const int fmt_size = 25;
+
+        /// <summary>
+        /// On success the caller owns pDst and must free it with Marshal.FreeHGlobal; on any
+        /// failure pDst stays IntPtr.Zero and nDst 0.
+        /// </summary>
+        public bool ConvertToYUV420(IntPtr pSrc, int width, int height, GvspPixelFormatType pixFmt, out IntPtr pDst, out int nDst)
+        {
+            pDst = IntPtr.Zero;
+            nDst = 0;
+
+            bool convret = false;
+
+            try
+            {
+                // The position of the camera format in gFormatTransferTbl is used directly as the
+                // IMGCNV_EPixelFormat value, so the table order must match that enum; formats not
+                // in the table give -1 and fail.
+                int fromFmt = Array.IndexOf<UInt32>(gFormatTransferTbl, (uint)pixFmt);
+                if (fromFmt < 0)
+                {
+                    return convret;
+                }
+
+                IMGCNV_EPixelFormat imgfromPixFmt = (IMGCNV_EPixelFormat)fromFmt;
+                IMGCNV_EPixelFormat imgtoPixFmt = IMGCNV_EPixelFormat.IMGCNV_PIX_FMT_YUV420P;
+
+                if (!m_convert.Prepare(width, height, imgfromPixFmt, imgtoPixFmt))
+                {
+                    return convret;
+                }
+
+                int[] fromStride = new int[4];
+                if (!m_convert.FillImageStride(imgfromPixFmt, width, fromStride))
+                {
+                    return convret;
+                }
+
+                int imgPointerCnt = 0;
+                IntPtr[] fromPointers = new IntPtr[4];
+                if (!m_convert.FillImagePointers(imgfromPixFmt, height, pSrc, fromStride, out imgPointerCnt, fromPointers))
+                {
+                    return false;
+                }
+
+                int[] toStride = new int[4];
+                if (!m_convert.FillImageStride(imgtoPixFmt, width, toStride))
+                {
+                    return false;
+                }
+
+                // YUV 4:2:0 is a full Y plane plus quarter-size U and V planes, so 1.5 bytes per
+                // pixel; for 640x480 that is 460800 bytes.
+                int dstlen = width * height * 3 / 2;
+
+                // Freed on each failure below; on success ownership moves to the caller through
+                // pDst.
+                IntPtr ptoBuf = Marshal.AllocHGlobal(dstlen);
+
+                int imgToCnt = 0;
+                IntPtr[] toPointers = new IntPtr[4];
+                if (!m_convert.FillImagePointers(imgtoPixFmt, height, ptoBuf, toStride, out imgToCnt, toPointers))
+                {
+                    Marshal.FreeHGlobal(ptoBuf);
+                    return false;
+                }
+
+                if (!m_convert.Convert(fromPointers, fromStride, toPointers, toStride))
+                {
+                    Marshal.FreeHGlobal(ptoBuf);
+                    return false;
+                }
+
+                pDst = ptoBuf;
+                nDst = dstlen;
+                convret = true;
+            }
+            catch (Exception ex)
+            {
+                Catcher.Show(ex);
+            }
+
+            return convret;
+        }
+
+        /// <summary>
+        /// Copies the managed frame into unmanaged memory so the pointer overload can read it; the
+        /// temporary copy is released after the call.
+        /// </summary>
+        public bool ConvertToYUV420(byte[] pSrc, int width, int height, GvspPixelFormatType pixFmt, out IntPtr pDst, out int nDst)
+        {
+            pDst = IntPtr.Zero;
+            nDst = 0;
+
+            bool convret = false;
+            try
+            {
+                IntPtr pBufToConvert        = Marshal.AllocHGlobal(pSrc.Length);
+                Marshal.Copy(pSrc, 0, pBufToConvert, pSrc.Length);
+
+                convret = ConvertToYUV420(pBufToConvert, width, height, pixFmt, out pDst, out nDst);
+
+                Marshal.FreeHGlobal(pBufToConvert);
+            }
+            catch (Exception ex)
+            {
+                Catcher.Show(ex);
+            }
+
+            return convret;
+        }
+
+        /// <summary>
+        /// Returns the result as a managed array and frees the unmanaged YUV buffer, so nothing is
+        /// left for the caller to release.
+        /// </summary>
+        public bool ConvertToYUV420(byte[] pSrc, int width, int height, GvspPixelFormatType pixFmt, out byte[] pDst)
+        {
+            pDst = null;
+            IntPtr dstPtr = IntPtr.Zero;
+            int dstLen = 0;
+            bool convret = ConvertToYUV420(pSrc, width, height, pixFmt, out dstPtr, out dstLen);
+            if (convret)
+            {
+                pDst = new byte[dstLen];
+                Marshal.Copy(dstPtr, pDst, 0, dstLen);
+                Marshal.FreeHGlobal(dstPtr);
+            }
+
+            return convret;
+        }
+
+        public void Dispose()
+        {
+            if (m_convert != null)
+            {
+                m_convert.Dispose();
+                m_convert = null;
+            }
+        }
+
+        private ImageConvert m_convert = new ImageConvert();
+
+        /// <summary>
+        /// Indexed by IMGCNV_EPixelFormat value; zero entries keep slots for formats with no camera
+        /// equivalent.
+        /// </summary>
+        private static UInt32[] gFormatTransferTbl = new UInt32[]{
+                (UInt32)0x00,
+                (UInt32)0x020C001E,
+                (UInt32)0x0210001F,
+                (UInt32)0x00,
+                (UInt32)0x02180014,
+                (UInt32)0x02180015,
+
+                (UInt32)0x01080001,
+                (UInt32)0x01100003,
+                (UInt32)0x010C0004,
+                (UInt32)0x01100005,
+                (UInt32)0x010C0006,
+                (UInt32)0x01080009,
+                (UInt32)0x01080008,
+                (UInt32)0x0108000B,
+                (UInt32)0x0108000A,
+                (UInt32)0x02300018,
+                (UInt32)0x0220001C,
+                (UInt32)0x01100011,
+                (UInt32)0x00,
+                (UInt32)0x00,
+                (UInt32)0x00,
+                (UInt32)0x00,
+                (UInt32)0x00,
+                (UInt32)0x00,
+                (UInt32)0x00
+            };
+    }
+}
