@@ -140,17 +140,17 @@ namespace ThridLibray
             {
                 case GrabLoop.ProvidedByStreamGrabber:
                     {
-                        return GrabbedByLoopThread(maxImages, strategy);
+                        return GrabbedByLoopThread(maxImages, (GrabStrategy)strategy);
                     }
 
                 case GrabLoop.ProvidedByUser:
                     {
-                        return GrabbedByUser(maxImages, strategy);
+                        return GrabbedByUser(maxImages, (GrabStrategy)strategy);
                     }
 
                 case GrabLoop.ProvidedByGrabberCache:
                     {
-                        return GrabbedByCache(maxImages, strategy);
+                        return GrabbedByCache(maxImages, (GrabStrategy)strategy);
                     }
 
                 default:

@@ -1,0 +1,8 @@
+using System;
+
+namespace ThridLibray
+{
+    internal class YUVConvertEvetnArgs : EventArgs
+    {
+    }
+}
