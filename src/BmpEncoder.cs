@@ -10,18 +10,17 @@ namespace ThridLibray
         static extern void BmpEncode(IntPtr pBmpBuf, out UInt32 nBmp, IntPtr pYUVBuf, Int32 nWidth, Int32 nHeight, ImageType imageType);
 
         /// <summary>
-        /// Maps the color flag to the encoder's output type; the mapping is kept exactly as
-        /// written.
+        /// Maps the color flag to the encoder's output type: 32-bit color, or 8-bit gray.
         /// </summary>
         static private ImageType getFromat(bool color)
         {
             if (color)
             {
-                return ImageType.IT_BMP_8_GAY;
+                return ImageType.IT_BMP_32;
             }
             else
             {
-                return ImageType.IT_BMP_32;
+                return ImageType.IT_BMP_8_GAY;
             }
         }
 

@@ -19,12 +19,13 @@ namespace ThridLibray
         }
 
         /// <summary>
-        /// Marks this instance, not the returned copy, as cloned; the copy reports IsClone false.
+        /// Marks the returned copy, not this instance, as cloned.
         /// </summary>
         public virtual IGrabbedEventArg Clone()
         {
-            isClone = true;
-            return new GrabbedEventArgs((grabResult.Clone() as GrabbedRawData));
+            GrabbedEventArgs copy = new GrabbedEventArgs((grabResult.Clone() as GrabbedRawData));
+            copy.isClone = true;
+            return copy;
         }
 
         bool isClone = false;
