@@ -7,6 +7,14 @@ using Xunit;
 // J7 to J11: the four ways of grabbing, and triggers.
 public class GrabTests
 {
+    // Waits up to five seconds for a condition that frames arriving on another thread make true.
+    internal static bool Eventually(Func<bool> condition)
+    {
+        for (int i = 0; i < 500 && !condition(); i++)
+            Thread.Sleep(10);
+        return condition();
+    }
+
     [Fact]
     public void GrabsOnTheStreamLoopThread()
     {
@@ -21,7 +29,7 @@ public class GrabTests
             Assert.True(device.GrabUsingGrabLoopThread());
             Assert.False(device.GrabUsingGrabLoopThread());
             Assert.False(stream.Start());
-            Thread.Sleep(200);
+            Assert.True(Eventually(() => { lock (ids) return ids.Count >= 3; }));
             Assert.True(device.IsGrabbing);
             Assert.True(device.ShutdownGrab());
             Assert.False(stream.IsStart);
@@ -40,7 +48,8 @@ public class GrabTests
             int frames = 0;
             device.StreamGrabber.ImageGrabbed += (s, e) => Interlocked.Increment(ref frames);
             Assert.True(device.StreamGrabber.Start(4));
-            Thread.Sleep(300);
+            Assert.True(Eventually(() => frames == 4));
+            Thread.Sleep(100);
             Assert.Equal(4, frames);
         }
     }
@@ -122,7 +131,8 @@ public class GrabTests
             device.StreamGrabber.ImageGrabbed += (s, e) => events++;
             device.StreamGrabber.AddGrabbedHandler(handler, new IntPtr(5));
             Assert.True(device.StreamGrabber.Start(3));
-            Thread.Sleep(300);
+            Assert.True(Eventually(() => frames == 3));
+            Thread.Sleep(100);
             Assert.Equal(3, frames);
             Assert.Equal(5, lastLength);
             Assert.Equal(0, events);
