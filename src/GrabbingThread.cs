@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Dahua.LConv;
 
@@ -53,11 +52,8 @@ namespace ThridLibray
 
         public virtual void Schedule(ref CLC_Frame frame)
         {
-            int size = (int)frame.getImageSize();
-            byte[] image = new byte[size];
-            Marshal.Copy(frame.getImage(), image, 0, size);
-            GrabbedRawData data = new GrabbedRawData(image, Convert.ToInt32(frame.getImageWidth()),
-                Convert.ToInt32(frame.getImageHeight()), frame.getImagePixelFormat(), Convert.ToInt64(frame.getBlockId()));
+            // FrameRawData copies the pixels out; it is not disposed, as the stream disposes the frame.
+            GrabbedRawData data = new FrameRawData(frame).GrabResult as GrabbedRawData;
             lock (m_queue)
             {
                 m_queue.Enqueue(data);

@@ -164,8 +164,8 @@ namespace Dahua.LConv
             return values;
         }
 
-        // True when a TriggerMode is On with TriggerSource Software or a hardware line: frames then
-        // come only from triggers.
+        // True when a TriggerMode is On: frames then come only from software triggers, and none
+        // while TriggerSource is a hardware line.
         public bool Triggered
         {
             get
