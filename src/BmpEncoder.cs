@@ -46,10 +46,11 @@ namespace ThridLibray
                 Marshal.Copy(ptr, bytes, 0, (int)nLenth);
                 Marshal.FreeHGlobal(ptr);
                 using (MemoryStream ms = new MemoryStream(bytes))
+                using (System.Drawing.Image image = System.Drawing.Image.FromStream(ms))
                 {
                     // The bitmap is copied from the stream image so it stays usable after the
-                    // MemoryStream is disposed.
-                    bitmap = new Bitmap(System.Drawing.Image.FromStream(ms)); 
+                    // MemoryStream and the stream image are disposed.
+                    bitmap = new Bitmap(image); 
                 }
             }
 
@@ -75,9 +76,15 @@ namespace ThridLibray
                 int nLen = pSrc.Length;
                 IntPtr ptr;
                 ptr = Marshal.AllocHGlobal(nLen);
-                Marshal.Copy(pSrc, 0, ptr, nLen);
-                bSuccess = BmpEncoder.ToBitmap(ptr, width, height, color, out bitmap);
-                Marshal.FreeHGlobal(ptr);    
+                try
+                {
+                    Marshal.Copy(pSrc, 0, ptr, nLen);
+                    bSuccess = BmpEncoder.ToBitmap(ptr, width, height, color, out bitmap);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(ptr);
+                }
             }
             catch (Exception e)
             {

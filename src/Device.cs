@@ -98,15 +98,20 @@ namespace ThridLibray
                 IntPtr pPriData = Marshal.AllocHGlobal(PreBufferCount);
                 if (pPriData != IntPtr.Zero)
                 {
-                    int nReadSize = m_camera.readUserPrivateData(pPriData, PreBufferCount);
-                    if (nReadSize > 0)
+                    try
                     {
-                        data = new byte[nReadSize];
-                        Marshal.Copy(pPriData, data, 0, nReadSize);
+                        int nReadSize = m_camera.readUserPrivateData(pPriData, PreBufferCount);
+                        if (nReadSize > 0)
+                        {
+                            data = new byte[nReadSize];
+                            Marshal.Copy(pPriData, data, 0, nReadSize);
+                        }
                     }
-                    // Freed on every path that allocated it, but an exception from
-                    // readUserPrivateData would skip this.
-                    Marshal.FreeHGlobal(pPriData);
+                    finally
+                    {
+                        // Freed on every path that allocated it, also when readUserPrivateData throws.
+                        Marshal.FreeHGlobal(pPriData);
+                    }
                 }
                 return data;
             }

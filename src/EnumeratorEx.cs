@@ -216,16 +216,14 @@ namespace ThridLibray
                 // reported through Catcher, returning false.
                 if (idx < m_DeviceList.Count)
                 {
-                    CLC_GigEInterface ifs = new CLC_GigEInterface(m_DeviceList.ElementAt(idx));
+                    using (CLC_GigEInterface ifs = new CLC_GigEInterface(m_DeviceList.ElementAt(idx)))
+                    {
+                        macAddress = ifs.getMacAddress();
+                        ipAddress = ifs.getIpAddress();
 
-
-                    macAddress = ifs.getMacAddress();
-                    ipAddress = ifs.getIpAddress();
-
-                    subnetMask = ifs.getSubnetMask();
-                    defaultGateway = ifs.getGateway();
-
-                    ifs.Dispose();
+                        subnetMask = ifs.getSubnetMask();
+                        defaultGateway = ifs.getGateway();
+                    }
 
                     ret = true;
                 }
@@ -252,15 +250,14 @@ namespace ThridLibray
             {
                 if (idx < m_DeviceList.Count)
                 {
-                    CLC_GigECamera cam = new CLC_GigECamera(m_DeviceList.ElementAt(idx));
+                    using (CLC_GigECamera cam = new CLC_GigECamera(m_DeviceList.ElementAt(idx)))
+                    {
+                        macAddress = cam.getMacAddress();
+                        ipAddress = cam.getIpAddress();
 
-                    macAddress = cam.getMacAddress();
-                    ipAddress = cam.getIpAddress();
-
-                    subnetMask = cam.getSubnetMask();
-                    defaultGateway = cam.getGateway();
-
-                    cam.Dispose();
+                        subnetMask = cam.getSubnetMask();
+                        defaultGateway = cam.getGateway();
+                    }
 
                     ret = true;
                 }
@@ -286,12 +283,10 @@ namespace ThridLibray
             {
                 if (idx < m_DeviceList.Count)
                 {
-                    CLC_GigECamera cam = new CLC_GigECamera(m_DeviceList.ElementAt(idx));
-
-                    ret = cam.forceIpAddress(ipAddress, subnetMask, defaultGateway);
-
-
-                    cam.Dispose();
+                    using (CLC_GigECamera cam = new CLC_GigECamera(m_DeviceList.ElementAt(idx)))
+                    {
+                        ret = cam.forceIpAddress(ipAddress, subnetMask, defaultGateway);
+                    }
                 }
             }
             catch (Exception ex)

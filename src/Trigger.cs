@@ -204,8 +204,11 @@ namespace ThridLibray
             }
             if (!bRet)
                 return false;
-            // Cached for ExecuteSoftwareTrigger; opening again replaces it without disposing the
-            // previous one.
+            // Cached for ExecuteSoftwareTrigger; opening again disposes the previous one first.
+            if (m_TriggerCommand != null)
+            {
+                m_TriggerCommand.Dispose();
+            }
             m_TriggerCommand = m_ParamCollection[ParametrizeNameSet.TriggerSoftware];
             m_bTriggerOn = true;
             return bRet;

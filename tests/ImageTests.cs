@@ -175,4 +175,41 @@ public class ImageTests
             Marshal.FreeHGlobal(b);
         }
     }
+
+    [Fact]
+    public void ZoomedRegionStaysInsideTheImageAndResetStartsTheLimitsOver()
+    {
+        Type type = typeof(Catcher).Assembly.GetType("ThridLibray.GrabImageDisplay.ImageZoom");
+        Func<object, string, object[], object> call = (zoom, name, args) => type.GetMethod(name).Invoke(zoom, args);
+        Func<int, int, object> init = (w, h) =>
+        {
+            object zoom = Activator.CreateInstance(type, true);
+            call(zoom, "InitImageGrabRect", new object[] { w, h, 400, 200 });
+            return zoom;
+        };
+        object[] center = { new Point(200, 100) };
+
+        object z = init(1000, 500);
+        using (Bitmap image = new Bitmap(1000, 500))
+        {
+            for (int i = 0; i < 8; i++)
+                call(z, "ZoomIn", center);
+            call(z, "Reset", new object[0]);
+            call(z, "ZoomIn", center);
+            Assert.Equal(new Size(800, 400), ((Bitmap)call(z, "ReduceImage", new object[] { image })).Size);
+
+            z = init(1000, 500);
+            for (int i = 0; i < 3; i++)
+                call(z, "ZoomIn", center);
+            call(z, "Offset", new object[] { -1000, -1000 });
+            call(z, "ZoomOut", new object[] { new Point(0, 0) });
+            Assert.Equal(new Size(640, 321), ((Bitmap)call(z, "ReduceImage", new object[] { image })).Size);
+        }
+        using (Bitmap tall = new Bitmap(1000, 900))
+        {
+            z = init(1000, 900);
+            call(z, "ZoomIn", center);
+            Assert.Equal(new Size(1000, 720), ((Bitmap)call(z, "ReduceImage", new object[] { tall })).Size);
+        }
+    }
 }

@@ -112,8 +112,8 @@ namespace ThridLibray.GrabImageDisplay
             int offsetX = p.X + ((nDisplayRectWidth - oldWidth) >> 1);
             int offsetY = p.Y + ((nDisplayRectHeight - oldHeight) >> 1);
 
-            double widthRatio = Convert.ToDouble(nImageWidth) / widthNow;
-            double heightRatio = Convert.ToDouble(nImageHeight) / HeightNow;
+            double widthRatio = Convert.ToDouble(nImageWidth) / nPanoramicDisplayWidth;
+            double heightRatio = Convert.ToDouble(nImageHeight) / nPanoramicDisplayHeight;
 
             rgReduce.X = Convert.ToInt32(left - widthRatio * offsetX);
             rgReduce.Y = Convert.ToInt32(top - heightRatio * offsetY);
@@ -130,6 +130,17 @@ namespace ThridLibray.GrabImageDisplay
 
             rgReduce.Width = Convert.ToInt32(nDisplayRectWidth * widthRatio);
             rgReduce.Height = Convert.ToInt32(nDisplayRectHeight * heightRatio);
+
+            // The right and bottom clamps keep the region inside the image, as in Offset.
+            if ((rgReduce.X + rgReduce.Width) > nImageWidth)
+            {
+                rgReduce.X = nImageWidth - rgReduce.Width;
+            }
+
+            if ((rgReduce.Y + rgReduce.Height) > nImageHeight)
+            {
+                rgReduce.Y = nImageHeight - rgReduce.Height;
+            }
 
             // The accumulated rate is what ZoomIn and ZoomOut limit to about 5 and 0.4.
             nZoomRate *= rate;
@@ -203,8 +214,8 @@ namespace ThridLibray.GrabImageDisplay
         }
 
         /// <summary>
-        /// Fits the whole image in the maximum display area while keeping its aspect ratio and
-        /// shows the full image.
+        /// Fits the whole image in the maximum display area while keeping its aspect ratio, shows the
+        /// full image and starts the zoom limits over.
         /// </summary>
         public virtual void Reset()
         {
@@ -231,6 +242,7 @@ namespace ThridLibray.GrabImageDisplay
             rgReduce.Y = 0;
             rgReduce.Width = nImageWidth;
             rgReduce.Height = nImageHeight;
+            nZoomRate = 1;
         }
 
         /// <summary>
