@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using ThridLibray;
 using Xunit;
 
-// J1 to J5: finding cameras, getting and opening devices, network info, private data.
+// Finding cameras, getting and opening devices, network info, private data.
 public class DeviceTests
 {
     // A native function pointer as a caller hands it in: under Mono it has to come from a delegate

@@ -4,7 +4,7 @@ using System.Threading;
 using ThridLibray;
 using Xunit;
 
-// J7 to J11: the four ways of grabbing, and triggers.
+// The four ways of grabbing, and triggers.
 public class GrabTests
 {
     // Waits up to five seconds for a condition that frames arriving on another thread make true.

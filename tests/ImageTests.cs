@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using ThridLibray;
 using Xunit;
 
-// J13 to J16: frames to bitmaps, window output, RGB decoding and the memory helpers.
+// Frames to bitmaps, window output, RGB decoding and the memory helpers.
 public class ImageTests
 {
     static IGrabbedRawData Grab(int idx, string pixelFormat = null)

@@ -1,7 +1,7 @@
 using ThridLibray;
 using Xunit;
 
-// J6 camera parameters and J12 user sets.
+// Camera parameters and user sets.
 public class ParameterTests
 {
     [Fact]
