@@ -38,9 +38,6 @@ namespace ThridLibray
                 using (IEnumParameter pTriggerSelector = m_ParamCollection[ParametrizeNameSet.TriggerSelector])
                 {
                     bRet = pTriggerSelector.SetValue(TriggerSelectorEnum.FrameStart);
-                    // The extra Dispose inside using means each parameter is disposed twice; the
-                    // parameter types must tolerate that.
-                    pTriggerSelector.Dispose();
                 }
                 if (!bRet)
                     return false;
@@ -48,7 +45,6 @@ namespace ThridLibray
                 using (IEnumParameter pTriggerMode = m_ParamCollection[ParametrizeNameSet.TriggerMode])
                 {
                     value = pTriggerMode.GetValue();
-                    pTriggerMode.Dispose();
                 }
                 // An empty mode string, including a failed read, counts as off.
                 if (value == string.Empty)
@@ -62,7 +58,7 @@ namespace ThridLibray
         /// start. Each check re-selects its selector, so each TriggerMode write hits the selector
         /// checked just before it.
         /// </summary>
-        public virtual bool OpenSignalFrameTrigger()
+        public virtual bool OpenSingleFrameTrigger()
         {
             bool bRet = true;
             if (IsAcquisitionStartOn)
@@ -70,7 +66,6 @@ namespace ThridLibray
                 using (IEnumParameter pTriggerMode = m_ParamCollection[ParametrizeNameSet.TriggerMode])
                 {
                     bRet = pTriggerMode.SetValue(TriggerModeEnum.Off);
-                    pTriggerMode.Dispose();
                 }
                 if (!bRet)
                     return false;
@@ -80,7 +75,6 @@ namespace ThridLibray
                 using (IEnumParameter pTriggerMode = m_ParamCollection[ParametrizeNameSet.TriggerMode])
                 {
                     bRet = pTriggerMode.SetValue(TriggerModeEnum.On);
-                    pTriggerMode.Dispose();
                 }
                 if (!bRet)
                     return false;
@@ -101,7 +95,6 @@ namespace ThridLibray
                 using (IEnumParameter pTriggerSelector = m_ParamCollection[ParametrizeNameSet.TriggerSelector])
                 {
                     bRet = pTriggerSelector.SetValue(TriggerSelectorEnum.AcquisitionStart);
-                    pTriggerSelector.Dispose();
                 }
                 if (!bRet)
                     return false;
@@ -109,7 +102,6 @@ namespace ThridLibray
                 using (IEnumParameter pTriggerMode = m_ParamCollection[ParametrizeNameSet.TriggerMode])
                 {
                     value = pTriggerMode.GetValue();
-                    pTriggerMode.Dispose();
                 }
                 if (value == string.Empty)
                     return false;
@@ -128,7 +120,6 @@ namespace ThridLibray
                 using (IEnumParameter pTriggerMode = m_ParamCollection[ParametrizeNameSet.TriggerMode])
                 {
                     bRet = pTriggerMode.SetValue(TriggerModeEnum.Off);
-                    pTriggerMode.Dispose();
                 }
                 if (!bRet)
                     return false;
@@ -138,7 +129,6 @@ namespace ThridLibray
                 using (IEnumParameter pTriggerMode = m_ParamCollection[ParametrizeNameSet.TriggerMode])
                 {
                     bRet = pTriggerMode.SetValue(TriggerModeEnum.On);
-                    pTriggerMode.Dispose();
                 }
                 if (!bRet)
                     return false;
@@ -156,16 +146,14 @@ namespace ThridLibray
             bool bRet = false;
             using (IIntegraParameter pFrameCount = m_ParamCollection[ParametrizeNameSet.AcquisitionFrameCount])
             {
-                bRet = pFrameCount.SetValue(Convert.ToInt64(count));
-                pFrameCount.Dispose();
+                bRet = pFrameCount.SetValue(count);
             }
             if (!bRet)
                 return false;
 
-            using (IEnumParameter pTriggerMode = m_ParamCollection[ParametrizeNameSet.AcquisitionMode])
+            using (IEnumParameter pAcquisitionMode = m_ParamCollection[ParametrizeNameSet.AcquisitionMode])
             {
-                bRet = pTriggerMode.SetValue(AcquisitionModeEnum.MultiFrame);
-                pTriggerMode.Dispose();
+                bRet = pAcquisitionMode.SetValue(AcquisitionModeEnum.MultiFrame);
             }
             if (!bRet)
                 return false;
@@ -186,7 +174,7 @@ namespace ThridLibray
             switch (type)
             {
                 case TriggerFrameEnum.SignalFrameTrigger:
-                    bRet = OpenSignalFrameTrigger();
+                    bRet = OpenSingleFrameTrigger();
                     break;
                 case TriggerFrameEnum.MultiFrameTrigger:
                     bRet = OpenMultiFrameTrigger();
@@ -200,7 +188,6 @@ namespace ThridLibray
             using (IEnumParameter pTriggerSource = m_ParamCollection[ParametrizeNameSet.TriggerSource])
             {
                 bRet = pTriggerSource.SetValue(source);
-                pTriggerSource.Dispose();
             }
             if (!bRet)
                 return false;
@@ -219,10 +206,9 @@ namespace ThridLibray
             bool bRet = false;
             try
             {
-                using (ICommandParameter pTriggerStart = m_ParamCollection[ParametrizeNameSet.AcquisitionStart])
+                using (ICommandParameter pAcquisitionStart = m_ParamCollection[ParametrizeNameSet.AcquisitionStart])
                 {
-                    bRet = pTriggerStart.Execute();
-                    pTriggerStart.Dispose();
+                    bRet = pAcquisitionStart.Execute();
                 }
                 if (!bRet)
                     return false;
@@ -275,7 +261,6 @@ namespace ThridLibray
                     using (IEnumParameter pTriggerMode = m_ParamCollection[ParametrizeNameSet.TriggerMode])
                     {
                         bRet = pTriggerMode.SetValue(TriggerModeEnum.Off);
-                        pTriggerMode.Dispose();
                     }
                     if (!bRet)
                         return false;
@@ -285,7 +270,6 @@ namespace ThridLibray
                     using (IEnumParameter pTriggerMode = m_ParamCollection[ParametrizeNameSet.TriggerMode])
                     {
                         bRet = pTriggerMode.SetValue(TriggerModeEnum.Off);
-                        pTriggerMode.Dispose();
                     }
                     if (!bRet)
                         return false;
