@@ -68,7 +68,7 @@ namespace ThridLibray
                 GvspPixelFormatType tPixel = CameraPixelFormat.FromString(pixel);
 
 				// Unknown format names return without writing to pRGB.
-				if (tPixel == 0 || tPixel ==GvspPixelFormatType.pixelTypeUndefined) return;
+				if (tPixel == GvspPixelFormatType.pixelTypeException || tPixel ==GvspPixelFormatType.pixelTypeUndefined) return;
 
 				ToRGB(pRaw, nLen, nWidth, nHeight, color, tPixel, pRGB, nRGBSize);
 			}
@@ -96,7 +96,7 @@ namespace ThridLibray
             try
             {
                 GvspPixelFormatType tPixel = CameraPixelFormat.FromString(pixel);
-                if (tPixel == 0 || tPixel == GvspPixelFormatType.pixelTypeUndefined) return;
+                if (tPixel == GvspPixelFormatType.pixelTypeException || tPixel == GvspPixelFormatType.pixelTypeUndefined) return;
                 ToRGB(raw, nWidth, nHeight, color, tPixel, pRGB, nRGBSize);
             }
             catch(Exception ex)

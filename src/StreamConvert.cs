@@ -50,9 +50,9 @@ namespace ThridLibray
                     return convret;
                 }
 
-                int imgPointerCnt = 0;
+                int fromBufLen = 0;
                 IntPtr[] fromPointers = new IntPtr[4];
-                if (!m_convert.FillImagePointers(imgfromPixFmt, height, pSrc, fromStride, out imgPointerCnt, fromPointers))
+                if (!m_convert.FillImagePointers(imgfromPixFmt, height, pSrc, fromStride, out fromBufLen, fromPointers))
                 {
                     return false;
                 }
@@ -71,9 +71,9 @@ namespace ThridLibray
                 // pDst.
                 IntPtr ptoBuf = Marshal.AllocHGlobal(dstlen);
 
-                int imgToCnt = 0;
+                int toBufLen = 0;
                 IntPtr[] toPointers = new IntPtr[4];
-                if (!m_convert.FillImagePointers(imgtoPixFmt, height, ptoBuf, toStride, out imgToCnt, toPointers))
+                if (!m_convert.FillImagePointers(imgtoPixFmt, height, ptoBuf, toStride, out toBufLen, toPointers))
                 {
                     Marshal.FreeHGlobal(ptoBuf);
                     return false;
@@ -160,32 +160,32 @@ namespace ThridLibray
         /// equivalent.
         /// </summary>
         private static UInt32[] gFormatTransferTbl = new UInt32[]{
-                (UInt32)0x00,
-                (UInt32)0x020C001E,
-                (UInt32)0x0210001F,
-                (UInt32)0x00,
-                (UInt32)0x02180014,
-                (UInt32)0x02180015,
+                0x00,
+                (UInt32)GvspPixelFormatType.gvspPixelYUV411_8_UYYVYY,
+                (UInt32)GvspPixelFormatType.gvspPixelYUV422_8_UYVY,
+                0x00,
+                (UInt32)GvspPixelFormatType.gvspPixelRGB8,
+                (UInt32)GvspPixelFormatType.gvspPixelBGR8,
 
-                (UInt32)0x01080001,
-                (UInt32)0x01100003,
-                (UInt32)0x010C0004,
-                (UInt32)0x01100005,
-                (UInt32)0x010C0006,
-                (UInt32)0x01080009,
-                (UInt32)0x01080008,
-                (UInt32)0x0108000B,
-                (UInt32)0x0108000A,
-                (UInt32)0x02300018,
-                (UInt32)0x0220001C,
-                (UInt32)0x01100011,
-                (UInt32)0x00,
-                (UInt32)0x00,
-                (UInt32)0x00,
-                (UInt32)0x00,
-                (UInt32)0x00,
-                (UInt32)0x00,
-                (UInt32)0x00
+                (UInt32)GvspPixelFormatType.gvspPixelMono8,
+                (UInt32)GvspPixelFormatType.gvspPixelMono10,
+                (UInt32)GvspPixelFormatType.gvspPixelMono10Packed,
+                (UInt32)GvspPixelFormatType.gvspPixelMono12,
+                (UInt32)GvspPixelFormatType.gvspPixelMono12Packed,
+                (UInt32)GvspPixelFormatType.gvspPixelBayRG8,
+                (UInt32)GvspPixelFormatType.gvspPixelBayGR8,
+                (UInt32)GvspPixelFormatType.gvspPixelBayBG8,
+                (UInt32)GvspPixelFormatType.gvspPixelBayGB8,
+                (UInt32)GvspPixelFormatType.gvspPixelRGB10,
+                (UInt32)GvspPixelFormatType.gvspPixelRGB10V1Packed,
+                (UInt32)GvspPixelFormatType.gvspPixelBayRG12,
+                0x00,
+                0x00,
+                0x00,
+                0x00,
+                0x00,
+                0x00,
+                0x00
             };
     }
 }
