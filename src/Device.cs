@@ -8,7 +8,7 @@ namespace ThridLibray
     /// Holds a callback converted from a native function pointer plus the opaque parameter passed
     /// back to it on each status change.
     /// </summary>
-    internal class UnmanagedStatusHandle : Object
+    internal class UnmanagedStatusHandle
     {
         private CameraStatusDelegate m_UnmanagedHandle;
         public CameraStatusDelegate Handle
@@ -47,7 +47,7 @@ namespace ThridLibray
         /// Size of the scratch buffer for reading user private data; at most 32 * 1024 = 32768
         /// bytes can be returned.
         /// </summary>
-        private const int PreBufferCount = 32 * 1024;
+        private const int PrivateDataBufferSize = 32 * 1024;
         private CLC_Camera m_camera;
         private bool m_isOpen;
         public event EventHandler<EventArgs> CameraClosed;
@@ -95,12 +95,12 @@ namespace ThridLibray
             get
             {
                 byte[] data = null;
-                IntPtr pPriData = Marshal.AllocHGlobal(PreBufferCount);
+                IntPtr pPriData = Marshal.AllocHGlobal(PrivateDataBufferSize);
                 if (pPriData != IntPtr.Zero)
                 {
                     try
                     {
-                        int nReadSize = m_camera.readUserPrivateData(pPriData, PreBufferCount);
+                        int nReadSize = m_camera.readUserPrivateData(pPriData, PrivateDataBufferSize);
                         if (nReadSize > 0)
                         {
                             data = new byte[nReadSize];
@@ -222,7 +222,7 @@ namespace ThridLibray
                     {
                         m_StatusProc[0] = new UnmanagedStatusHandle();
                     }
-                    m_StatusProc[0].Handle = handle.Invoke;
+                    m_StatusProc[0].Handle = handle;
                     m_StatusProc[0].Param = pParam;
                 }
             }
@@ -243,7 +243,7 @@ namespace ThridLibray
                     {
                         m_StatusProc[1] = new UnmanagedStatusHandle();
                     }
-                    m_StatusProc[1].Handle = handle.Invoke;
+                    m_StatusProc[1].Handle = handle;
                     m_StatusProc[1].Param = pParam;
                 }
             }
@@ -264,7 +264,7 @@ namespace ThridLibray
                     {
                         m_StatusProc[2] = new UnmanagedStatusHandle();
                     }
-                    m_StatusProc[2].Handle = handle.Invoke;
+                    m_StatusProc[2].Handle = handle;
                     m_StatusProc[2].Param = pParam;
                 }
             }
@@ -394,7 +394,7 @@ namespace ThridLibray
                 {
                     // getValue takes a boxed ValueType by ref, so a boxed bool is supplied as the
                     // slot to fill.
-                    ValueType value = Convert.ToBoolean(false);
+                    ValueType value = false;
                     bool ret = m_node.getValue(ref value);
                     bValue = ret ? Convert.ToBoolean(value) : false;
                 }

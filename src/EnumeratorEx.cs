@@ -1,9 +1,7 @@
 using Dahua.LConv;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 
 namespace ThridLibray
@@ -15,12 +13,11 @@ namespace ThridLibray
     [ClassInterface(ClassInterfaceType.None)]
     internal class EnumeratorEx : IEnumerator
     {
-        private List<Dahua.LConv.CLC_Camera> m_DeviceList = new List<CLC_Camera>();
+        private List<CLC_Camera> m_DeviceList = new List<CLC_Camera>();
         private List<IDeviceInfo> m_DeviceInfoList = new List<IDeviceInfo>();
 
         /// <summary>
-        /// Sets the environment path first, presumably so the SDK libraries load before any
-        /// discovery.
+        /// Sets the environment path first, so the SDK libraries load before any discovery.
         /// </summary>
         public EnumeratorEx()
         {
@@ -179,8 +176,6 @@ namespace ThridLibray
                             device = new Device(camera);
                             break;
                         }
-
-                        gigecamera.Dispose();
                     }
 
                     if (null != device)

@@ -25,12 +25,12 @@ namespace ThridLibray
         /// <summary>
         /// Passed back unchanged as the first argument to the user delegate on every frame.
         /// </summary>
-        private IntPtr m_pUmanagedParam = IntPtr.Zero;
+        private IntPtr m_pUnmanagedParam = IntPtr.Zero;
 
 
         public Stream(Dahua.LConv.CLC_Camera camera)
         {
-            m_grabbSource = new CLC_StreamSource(camera, (ushort)0);
+            m_grabbSource = new CLC_StreamSource(camera, 0);
         }
 
 
@@ -40,7 +40,7 @@ namespace ThridLibray
         }
 
         // Callings of the image data grab from the camera is Cached with a thread
-        private bool GrabbedByCache(Int64 maxImaged, GrabStrategy strategy)
+        private bool GrabbedByCache(Int64 maxImages, GrabStrategy strategy)
         {
             if (m_grabbThread == null)
             {
@@ -60,7 +60,7 @@ namespace ThridLibray
             m_UsingCacheThread = true;
             m_grabbSource.attachGrabbing(new GrabbingDelegate(onGrabbing));
 
-            if (m_grabbSource.startGrabbing(Convert.ToUInt32(maxImaged), strategy))
+            if (m_grabbSource.startGrabbing(Convert.ToUInt32(maxImages), strategy))
             {
                 m_UsingLoopThreadHandle = true;
                 m_grabbStart = true;
@@ -75,10 +75,10 @@ namespace ThridLibray
         }
 
         // Callings of the image data grabbing from the camera is provided by the stream grabber thread
-        private bool GrabbedByLoopThread(Int64 maxImaged, GrabStrategy strategy)
+        private bool GrabbedByLoopThread(Int64 maxImages, GrabStrategy strategy)
         {
             m_grabbSource.attachGrabbing(new GrabbingDelegate(onGrabbing));
-            if (m_grabbSource.startGrabbing(Convert.ToUInt32(maxImaged), strategy))
+            if (m_grabbSource.startGrabbing(Convert.ToUInt32(maxImages), strategy))
             {
                 m_UsingLoopThreadHandle = true;
                 m_UsingCacheThread = false;
@@ -94,9 +94,9 @@ namespace ThridLibray
         }
 
         // Callings of the image data grabbing from the camera is provided by User
-        private bool GrabbedByUser(Int64 maxImaged, GrabStrategy strategy)
+        private bool GrabbedByUser(Int64 maxImages, GrabStrategy strategy)
         {
-            if (m_grabbSource.startGrabbing(Convert.ToUInt32(maxImaged), strategy))
+            if (m_grabbSource.startGrabbing(Convert.ToUInt32(maxImages), strategy))
             {
                 m_UsingLoopThreadHandle = false;
                 m_UsingCacheThread = false;
@@ -192,7 +192,7 @@ namespace ThridLibray
             }
 
             // The frame is not disposed here because FrameRawData takes it over.
-            data = new FrameRawData(frame); // Dispose will in FrameRawData class
+            data = new FrameRawData(frame);
             return true;
         }
 
@@ -276,10 +276,10 @@ namespace ThridLibray
                 GrabbedDelegate deleGrabbed = (GrabbedDelegate)Marshal.GetDelegateForFunctionPointer(pHandle, typeof(GrabbedDelegate));
                 if (deleGrabbed != null)
                 {
-                    m_ImageGrabDelegate = new GrabbedDelegate(deleGrabbed);
+                    m_ImageGrabDelegate = deleGrabbed;
                 }
 
-                m_pUmanagedParam = pParam;
+                m_pUnmanagedParam = pParam;
 
             }
             catch (Exception ex)
@@ -305,7 +305,7 @@ namespace ThridLibray
                 {
                     if (null != m_ImageGrabDelegate)
                     {
-                        m_ImageGrabDelegate(m_pUmanagedParam, frame.getImage(), (int)frame.getImageSize(), (int)frame.getImageWidth(), (int)frame.getImageHeight());
+                        m_ImageGrabDelegate(m_pUnmanagedParam, frame.getImage(), (int)frame.getImageSize(), (int)frame.getImageWidth(), (int)frame.getImageHeight());
                     } 
                     else if (m_UsingCacheThread && null != m_grabbThread)
                     {
