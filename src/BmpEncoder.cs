@@ -12,7 +12,7 @@ namespace ThridLibray
         /// <summary>
         /// Maps the color flag to the encoder's output type: 32-bit color, or 8-bit gray.
         /// </summary>
-        static private ImageType getFromat(bool color)
+        static private ImageType getFormat(bool color)
         {
             if (color)
             {
@@ -33,17 +33,16 @@ namespace ThridLibray
             bitmap = null;
             try
             {
-                uint nLenth = 0;
+                uint nLength = 0;
                 // First call passes a null output buffer so the encoder only reports the required
-                // byte count in nLenth.
-                BmpEncode(IntPtr.Zero, out nLenth, pSrc, width, height, getFromat(color));
-                IntPtr ptr;
-                ptr = Marshal.AllocHGlobal((int)nLenth);
+                // byte count in nLength.
+                BmpEncode(IntPtr.Zero, out nLength, pSrc, width, height, getFormat(color));
+                IntPtr ptr = Marshal.AllocHGlobal((int)nLength);
                 // Second call fills the buffer sized by the first call; width, height and format
                 // must match between the two calls.
-                BmpEncode(ptr, out nLenth, pSrc, width, height, getFromat(color));
-                byte[] bytes = new byte[nLenth];
-                Marshal.Copy(ptr, bytes, 0, (int)nLenth);
+                BmpEncode(ptr, out nLength, pSrc, width, height, getFormat(color));
+                byte[] bytes = new byte[nLength];
+                Marshal.Copy(ptr, bytes, 0, (int)nLength);
                 Marshal.FreeHGlobal(ptr);
                 using (MemoryStream ms = new MemoryStream(bytes))
                 using (System.Drawing.Image image = System.Drawing.Image.FromStream(ms))
@@ -74,8 +73,7 @@ namespace ThridLibray
             try
             {
                 int nLen = pSrc.Length;
-                IntPtr ptr;
-                ptr = Marshal.AllocHGlobal(nLen);
+                IntPtr ptr = Marshal.AllocHGlobal(nLen);
                 try
                 {
                     Marshal.Copy(pSrc, 0, ptr, nLen);

@@ -22,9 +22,9 @@ namespace ThridLibray
             {
                 if (m_node != null)
                 {
-                    ValueType tem = Convert.ToDouble(0);
-                    m_node.getMaxVal(ref tem);
-                    dMaxValue = Convert.ToDouble(tem);
+                    ValueType value = 0.0;
+                    m_node.getMaxVal(ref value);
+                    dMaxValue = Convert.ToDouble(value);
                 }
             }
             catch (Exception exp)
@@ -41,9 +41,9 @@ namespace ThridLibray
             {
                 if (m_node != null)
                 {
-                    ValueType tem = Convert.ToDouble(0);
-                    m_node.getMinVal(ref tem);
-                    dMinValue = Convert.ToDouble(tem);
+                    ValueType value = 0.0;
+                    m_node.getMinVal(ref value);
+                    dMinValue = Convert.ToDouble(value);
                 }
             }
             catch (Exception exp)
@@ -60,9 +60,9 @@ namespace ThridLibray
             {
                 if (m_node != null)
                 {
-                    ValueType tem = Convert.ToDouble(0);
-                    m_node.getValue(ref tem);
-                    dValue = Convert.ToDouble(tem);
+                    ValueType value = 0.0;
+                    m_node.getValue(ref value);
+                    dValue = Convert.ToDouble(value);
                 }
             }
             catch (Exception exp)

@@ -27,15 +27,15 @@ namespace ThridLibray
 
                 // The image size is read once and used both to size the managed array and as the
                 // copy length.
-                var tem = (int)m_frame.getImageSize();
+                int imageSize = (int)m_frame.getImageSize();
 
-                byte[] managemetryBytes = new byte[tem];
+                byte[] imageBytes = new byte[imageSize];
 
                 // Copies the pixels out so the returned data outlives the native frame.
                 System.Runtime.InteropServices.Marshal.Copy(m_frame.getImage(),
-                    managemetryBytes, 0, tem);
+                    imageBytes, 0, imageSize);
 
-                return new GrabbedRawData(managemetryBytes, System.Convert.ToInt32(m_frame.getImageWidth()),
+                return new GrabbedRawData(imageBytes, System.Convert.ToInt32(m_frame.getImageWidth()),
                     System.Convert.ToInt32(m_frame.getImageHeight()), m_frame.getImagePixelFormat(),
                     System.Convert.ToInt64(m_frame.getBlockId()));
             }

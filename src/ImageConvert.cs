@@ -39,12 +39,12 @@ namespace ThridLibray
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         private int[] stride;
 
-        public ImgConvertInputParam([In, MarshalAs(UnmanagedType.LPArray, SizeConst = 4)] IntPtr[] data, int[] ide)
+        public ImgConvertInputParam([In, MarshalAs(UnmanagedType.LPArray, SizeConst = 4)] IntPtr[] data, int[] strides)
         {
             // Cloned arrays are expected to hold at least four entries, since ByValArray with
             // SizeConst = 4 marshals exactly four elements; a null array throws here.
             pData = data.Clone() as IntPtr[];
-            stride = ide.Clone() as int[];
+            stride = strides.Clone() as int[];
        }
     }
 
@@ -61,10 +61,10 @@ namespace ThridLibray
         /// Same four-plane layout as the input struct; the pointers must reference buffers the
         /// caller keeps alive and large enough for the converted image.
         /// </summary>
-        public ImgConvertOutputParam([In, MarshalAs(UnmanagedType.LPArray, SizeConst = 4)] IntPtr[] data, int[] ide)
+        public ImgConvertOutputParam([In, MarshalAs(UnmanagedType.LPArray, SizeConst = 4)] IntPtr[] data, int[] strides)
         {
             pData = data.Clone() as IntPtr[];
-            stride = ide.Clone() as int[];
+            stride = strides.Clone() as int[];
         }
     }
 
@@ -74,7 +74,7 @@ namespace ThridLibray
         [DllImport("ImageConvertmd.dll")]
         private static extern IMGCNV_ERR IMGCNV_open(ref IMGCNV_SOpenParam pOpenParam, out IntPtr pHandle);
         [DllImport("ImageConvertmd.dll")]
-        private static extern IMGCNV_ERR IMGCNV_convert(IntPtr hHandle, ref ImgConvertInputParam pParamIn, ref ImgConvertOutputParam pPapramOut);
+        private static extern IMGCNV_ERR IMGCNV_convert(IntPtr hHandle, ref ImgConvertInputParam pParamIn, ref ImgConvertOutputParam pParamOut);
         [DllImport("ImageConvertmd.dll")]
         private static extern IMGCNV_ERR IMGCNV_close(IntPtr hHandle);
         [DllImport("ImageConvertmd.dll")]
@@ -161,9 +161,9 @@ namespace ThridLibray
             bool value = false;
             try
             {
-                ImgConvertInputParam param1 = new ImgConvertInputParam(pSrc, srcStride);
-                ImgConvertOutputParam param2 = new ImgConvertOutputParam(pDst, dstStride);
-                value = IMGCNV_convert(m_handle, ref param1, ref param2) == IMGCNV_ERR.GCNV_SUCCESS;
+                ImgConvertInputParam inParam = new ImgConvertInputParam(pSrc, srcStride);
+                ImgConvertOutputParam outParam = new ImgConvertOutputParam(pDst, dstStride);
+                value = IMGCNV_convert(m_handle, ref inParam, ref outParam) == IMGCNV_ERR.GCNV_SUCCESS;
             }
             catch (Exception ex)
             {

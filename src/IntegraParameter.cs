@@ -16,16 +16,16 @@ namespace ThridLibray
 
         public virtual Int64 GetMaximum()
         {
-            Int64 iMaxValue = Convert.ToInt64(0);
+            Int64 iMaxValue = 0;
             try
             {
                 if (m_node != null)
                 {
                     // The node API fills a boxed value by reference, so it is seeded with a boxed
                     // Int64 and converted back.
-                    ValueType tem = Convert.ToInt64(0);
-                    m_node.getMaxVal(ref tem);
-                    iMaxValue = Convert.ToInt64(tem);
+                    ValueType value = 0L;
+                    m_node.getMaxVal(ref value);
+                    iMaxValue = Convert.ToInt64(value);
                 }
             }
             catch (Exception exp)
@@ -39,14 +39,14 @@ namespace ThridLibray
 
         public virtual Int64 GetMinimum()
         {
-            Int64 iMinValue = Convert.ToInt64(0);
+            Int64 iMinValue = 0;
             try
             {
                 if (m_node != null)
                 {
-                    ValueType tem = Convert.ToInt64(0);
-                    m_node.getMinVal(ref tem);
-                    iMinValue = Convert.ToInt64(tem);
+                    ValueType value = 0L;
+                    m_node.getMinVal(ref value);
+                    iMinValue = Convert.ToInt64(value);
                 }
             }
             catch (Exception exp)
@@ -60,14 +60,14 @@ namespace ThridLibray
 
         public virtual Int64 GetValue()
         {
-            Int64 iValue = Convert.ToInt64(0);
+            Int64 iValue = 0;
             try
             {
                 if (m_node != null)
                 {
-                    ValueType tem = Convert.ToInt64(0);
-                    m_node.getValue(ref tem);
-                    iValue = Convert.ToInt64(tem);
+                    ValueType value = 0L;
+                    m_node.getValue(ref value);
+                    iValue = Convert.ToInt64(value);
                 }
             }
             catch (Exception exp)

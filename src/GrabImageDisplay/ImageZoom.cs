@@ -78,16 +78,16 @@ namespace ThridLibray.GrabImageDisplay
             }
 
             double widthNow = nPanoramicDisplayWidth * rate;
-            double HeightNow = nPanoramicDisplayHeight * rate;
+            double heightNow = nPanoramicDisplayHeight * rate;
 
-            if ((widthNow < 1) || (HeightNow < 1))
+            if ((widthNow < 1) || (heightNow < 1))
             {
                 return;
             }
 
             // Zooming is refused when the result would be smaller than the display area in both
             // directions.
-            if ((widthNow < nMaxDisplayRectWidth) && (HeightNow < nMaxDisplayRectHeight))
+            if ((widthNow < nMaxDisplayRectWidth) && (heightNow < nMaxDisplayRectHeight))
             {
                 return;
             }
@@ -98,7 +98,7 @@ namespace ThridLibray.GrabImageDisplay
             int top = rgReduce.Y + Convert.ToInt32(p.Y * (Convert.ToDouble(nImageHeight) / nPanoramicDisplayHeight));
 
             nPanoramicDisplayWidth = Convert.ToInt32(widthNow);
-            nPanoramicDisplayHeight = Convert.ToInt32(HeightNow);
+            nPanoramicDisplayHeight = Convert.ToInt32(heightNow);
 
             //求出差距
             int oldWidth = nDisplayRectWidth;
