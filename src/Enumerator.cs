@@ -52,8 +52,7 @@ namespace ThridLibray
         /// <returns>返回设备接口，失败返回空</returns>
         public static IDevice GetDeviceByGigeIP(string ip)
         {
-            // Looks a camera up by its GigE IP string; per the existing docs a miss gives null
-            // rather than an exception.
+            // Looks a camera up by its GigE IP string; a miss gives null rather than an exception.
             return s_Enumerator.GetDeviceByGigeIP(ip);
         }
 

@@ -12,7 +12,7 @@ namespace ThridLibray
     /// </summary>
     internal class StreamConvert
     {
-        private const int fmt_size = 25;
+        private const int fmt_size = (int)IMGCNV_EPixelFormat.IMGCNV_PIX_FMT_NUM;
 
         /// <summary>
         /// On success the caller owns pDst and must free it with Marshal.FreeHGlobal; on any
